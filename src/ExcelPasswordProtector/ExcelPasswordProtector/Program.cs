@@ -20,7 +20,7 @@ namespace ExcelPasswordProtector
             
             if (action.ToUpper() == "LOCK") 
             {
-                string config = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + "\\Config.txt";
+                string config = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), "Config.txt");
 
                 if (!File.Exists(config))
                 {
@@ -73,7 +73,7 @@ namespace ExcelPasswordProtector
 
             if (action.ToUpper() == "UNLOCK")
             {
-                string config = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + "\\ConfigUnlock.txt";
+                string config = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), "ConfigUnlock.txt");
 
                 if (!File.Exists(config))
                 {
