@@ -51,6 +51,7 @@ namespace ExcelPasswordProtector
 
                 if (!File.Exists(fileToEncrypt))
                 {
+                    reader.Close();
                     Console.WriteLine("File not exists.");
                     Console.Read();
                     return;
@@ -104,6 +105,7 @@ namespace ExcelPasswordProtector
 
                 if (!File.Exists(fileToDecrypt))
                 {
+                    reader.Close();
                     Console.WriteLine("File not exists.");
                     Console.Read();
                     return;
